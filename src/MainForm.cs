@@ -924,10 +924,10 @@ namespace Access_Control
             // SelectedIndex is -1 when nothing is selected.
             if (sidIndex < 0) return;
 
-            // This cast assumes the combo index equals the enum value. The list is filled from
-            // Enum.GetValues, which returns values in ascending order, so this holds only while
-            // the values run 0, 1, 2, … with no gaps.
-            WellKnownSidType sidType = (WellKnownSidType)sidIndex;
+            // The combo index is not the enum value: the list is filled from Enum.GetValues, where
+            // one value stands twice (MaxDefined is another name for it), so the index is looked up
+            // in that same list.
+            WellKnownSidType sidType = (WellKnownSidType)Enum.GetValues(typeof(WellKnownSidType)).GetValue(sidIndex);
 
             WindowsIdentity identity = WindowsIdentity.GetCurrent();
             SecurityIdentifier sid1 = identity.User;
