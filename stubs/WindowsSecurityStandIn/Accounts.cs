@@ -18,21 +18,7 @@ namespace WindowsSecurityStandIn
         /// S-1-5-21-a-b-c, with a, b and c taken from a hash of the machine name, so that it stays
         /// the same on every run.
         /// </summary>
-        public static SecurityIdentifier DomainSid
-        {
-            get
-            {
-                byte[] hash;
-
-                using (SHA256 sha = SHA256.Create())
-                {
-                    hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName));
-                }
-
-                return new SecurityIdentifier(string.Format("S-1-5-21-{0}-{1}-{2}",
-                    BitConverter.ToUInt32(hash, 0), BitConverter.ToUInt32(hash, 4), BitConverter.ToUInt32(hash, 8)));
-            }
-        }
+        public static readonly SecurityIdentifier DomainSid = MachineDomainSid();
 
         public static SecurityIdentifier CurrentUserSid
         {
@@ -102,6 +88,19 @@ namespace WindowsSecurityStandIn
             }
 
             return name == null ? null : Environment.MachineName + "\\" + name;
+        }
+
+        private static SecurityIdentifier MachineDomainSid()
+        {
+            byte[] hash;
+
+            using (SHA256 sha = SHA256.Create())
+            {
+                hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName));
+            }
+
+            return new SecurityIdentifier(string.Format("S-1-5-21-{0}-{1}-{2}",
+                BitConverter.ToUInt32(hash, 0), BitConverter.ToUInt32(hash, 4), BitConverter.ToUInt32(hash, 8)));
         }
 
         private static SecurityIdentifier Account(long rid)

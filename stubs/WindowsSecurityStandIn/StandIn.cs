@@ -3,6 +3,7 @@ namespace WindowsSecurityStandIn
 {
     using System;
     using System.Diagnostics;
+    using System.Reflection;
     using System.Security.AccessControl;
     using System.Security.Principal;
     using HarmonyLib;
@@ -40,7 +41,7 @@ namespace WindowsSecurityStandIn
                 postfix: new HarmonyMethod(typeof(StandIn), "CopySddlForm"));
         }
 
-        private static void Patch(Harmony harmony, System.Reflection.MethodBase original, string prefix)
+        private static void Patch(Harmony harmony, MethodBase original, string prefix)
         {
             harmony.Patch(original, new HarmonyMethod(typeof(StandIn), prefix));
         }
