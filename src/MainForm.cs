@@ -42,7 +42,7 @@ namespace Access_Control
         private System.Windows.Forms.TextBox currentSIDTextBox;
         private System.Windows.Forms.Label label5;
         private System.Windows.Forms.GroupBox groupBox4;
-        private System.Windows.Forms.Button showSIDValidButton;
+        private System.Windows.Forms.Button showSIDValueButton;
         private System.Windows.Forms.ComboBox wellKnownSIDsComboBox;
         private System.Windows.Forms.Label label6;
         private System.Windows.Forms.TextBox currentDomainSIDTextBox;
@@ -108,7 +108,7 @@ namespace Access_Control
             this.convertUserNameButton = new System.Windows.Forms.Button();
             this.convertUserNameTextBox = new System.Windows.Forms.TextBox();
             this.label8 = new System.Windows.Forms.Label();
-            this.showSIDValidButton = new System.Windows.Forms.Button();
+            this.showSIDValueButton = new System.Windows.Forms.Button();
             this.wellKnownSIDsComboBox = new System.Windows.Forms.ComboBox();
             this.label6 = new System.Windows.Forms.Label();
             this.toolTips = new System.Windows.Forms.ToolTip(this.components);
@@ -406,7 +406,7 @@ namespace Access_Control
             this.groupBox4.Controls.Add(this.convertUserNameButton);
             this.groupBox4.Controls.Add(this.convertUserNameTextBox);
             this.groupBox4.Controls.Add(this.label8);
-            this.groupBox4.Controls.Add(this.showSIDValidButton);
+            this.groupBox4.Controls.Add(this.showSIDValueButton);
             this.groupBox4.Controls.Add(this.wellKnownSIDsComboBox);
             this.groupBox4.Controls.Add(this.label6);
             this.groupBox4.Location = new System.Drawing.Point(345, 13);
@@ -488,14 +488,14 @@ namespace Access_Control
             this.label8.TabIndex = 3;
             this.label8.Text = "&Convert User Name To SID:";
             // 
-            // showSIDValidButton
+            // showSIDValueButton
             // 
-            this.showSIDValidButton.Location = new System.Drawing.Point(8, 65);
-            this.showSIDValidButton.Name = "showSIDValidButton";
-            this.showSIDValidButton.Size = new System.Drawing.Size(112, 23);
-            this.showSIDValidButton.TabIndex = 2;
-            this.showSIDValidButton.Text = "Show SID &Value";
-            this.showSIDValidButton.Click += new System.EventHandler(this.showSIDValidButton_Click);
+            this.showSIDValueButton.Location = new System.Drawing.Point(8, 65);
+            this.showSIDValueButton.Name = "showSIDValueButton";
+            this.showSIDValueButton.Size = new System.Drawing.Size(112, 23);
+            this.showSIDValueButton.TabIndex = 2;
+            this.showSIDValueButton.Text = "Show SID &Value";
+            this.showSIDValueButton.Click += new System.EventHandler(this.showSIDValueButton_Click);
             // 
             // wellKnownSIDsComboBox
             // 
@@ -913,7 +913,7 @@ namespace Access_Control
             }
         }
 
-        private void showSIDValidButton_Click(object sender, EventArgs e)
+        private void showSIDValueButton_Click(object sender, EventArgs e)
         {
             int sidIndex = wellKnownSIDsComboBox.SelectedIndex;
             ShowSIDValue(sidIndex);

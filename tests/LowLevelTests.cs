@@ -79,11 +79,11 @@ namespace Access_Control.Tests
             ComboBox types = Find<ComboBox>("wellKnownSIDsComboBox");
             string[] shown = new string[3];
 
-            shown[0] = MessagesOf("showSIDValidButton")[0];
+            shown[0] = MessagesOf("showSIDValueButton")[0];
             types.SelectedIndex = 61;
-            shown[1] = MessagesOf("showSIDValidButton")[0];
+            shown[1] = MessagesOf("showSIDValueButton")[0];
             types.SelectedIndex = types.Items.IndexOf("AccountAdministratorSid");
-            shown[2] = MessagesOf("showSIDValidButton")[0];
+            shown[2] = MessagesOf("showSIDValueButton")[0];
 
             Assert.Equal(new[]
             {
