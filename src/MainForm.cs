@@ -930,12 +930,12 @@ namespace Access_Control
             WellKnownSidType sidType = (WellKnownSidType)Enum.GetValues(typeof(WellKnownSidType)).GetValue(sidIndex);
 
             WindowsIdentity identity = WindowsIdentity.GetCurrent();
-            SecurityIdentifier sid1 = identity.User;
-            SecurityIdentifier sid2 = sid1.AccountDomainSid;
+            SecurityIdentifier userSid = identity.User;
+            SecurityIdentifier domainSid = userSid.AccountDomainSid;
 
             // The account domain SID is the base for domain-relative types such as the domain
             // admins group. For types that stand alone it plays no part in the result.
-            SecurityIdentifier sid = new SecurityIdentifier(sidType, sid2);
+            SecurityIdentifier sid = new SecurityIdentifier(sidType, domainSid);
             string message = string.Format("{0} equals:\r\n\r\n{1}", sidType.ToString(), sid.Value);
 
             MessageBox.Show(message, this.Text);
