@@ -8,7 +8,7 @@ namespace Access_Control.Tests
     using Xunit;
 
     /// <summary>
-    /// The File System group (issue B) on a temp file of the test's own.
+    /// The File System group on a temp file of the test's own.
     /// </summary>
     public class FileTests : MainFormDriver
     {

@@ -11,7 +11,7 @@ namespace Access_Control.Tests
     using Xunit;
 
     /// <summary>
-    /// The Low-level APIs group (issues B and C) and the logo (issue C).
+    /// The Low-level APIs group and the logo.
     /// </summary>
     public class LowLevelTests : MainFormDriver
     {

@@ -8,7 +8,7 @@ namespace Access_Control.Tests
     using Xunit;
 
     /// <summary>
-    /// The Registry group (issue B) on a key under HKEY_CURRENT_USER of the test's own.
+    /// The Registry group on a key under HKEY_CURRENT_USER of the test's own.
     /// </summary>
     public class RegistryTests : MainFormDriver
     {

@@ -8,7 +8,7 @@ namespace Access_Control.Tests
     using Xunit;
 
     /// <summary>
-    /// The start (issue A): the four groups filled, and Browse.
+    /// The start: the four groups filled, and Browse.
     /// </summary>
     public class StartTests : MainFormDriver
     {
