@@ -46,7 +46,7 @@ namespace WindowsSecurityStandIn
             merged.SetSecurityDescriptorSddlForm(security.GetSecurityDescriptorSddlForm(sections), sections);
 
             Directory.CreateDirectory(StoreFolder);
-            File.WriteAllText(StorePath(name), merged.GetSecurityDescriptorSddlForm(AccessControlSections.All));
+            File.WriteAllText(StorePath(security, name), merged.GetSecurityDescriptorSddlForm(AccessControlSections.All));
             return Done;
         }
 
@@ -59,8 +59,13 @@ namespace WindowsSecurityStandIn
             }
         }
 
-        private static string StorePath(string name)
+        /// <summary>
+        /// A file or folder is stored under its full path, so that a relative name and the full
+        /// one reach the same descriptor.
+        /// </summary>
+        private static string StorePath(NativeObjectSecurity security, string name)
         {
+            if (!(security is RegistrySecurity)) name = Path.GetFullPath(name);
             return Path.Combine(StoreFolder, Uri.EscapeDataString(name) + ".sddl");
         }
 
@@ -70,13 +75,9 @@ namespace WindowsSecurityStandIn
         /// </summary>
         private static string Load(NativeObjectSecurity security, string name)
         {
-            if (!(security is RegistrySecurity))
-            {
-                name = Path.GetFullPath(name);
-                if (!File.Exists(name) && !Directory.Exists(name)) return null;
-            }
+            if (!(security is RegistrySecurity) && !File.Exists(name) && !Directory.Exists(name)) return null;
 
-            string stored = StorePath(name);
+            string stored = StorePath(security, name);
             if (File.Exists(stored)) return File.ReadAllText(stored);
 
             return security is RegistrySecurity ? RegistryKeyDefault() : FileDefault(name);
