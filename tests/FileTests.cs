@@ -26,11 +26,6 @@ namespace Access_Control.Tests
             base.Dispose();
         }
 
-        private string User
-        {
-            get { return Environment.MachineName + "\\" + Environment.UserName; }
-        }
-
         [Fact]
         public void ShowRightsListsTheDefaultEntriesByNameBySidAndOnlyExplicitOnes()
         {
@@ -40,15 +35,14 @@ namespace Access_Control.Tests
             Find<CheckBox>("showInheritedFileRightsCheckBox").Checked = false;
             List<string> explicitOnly = RulesOf("showFileRightsButton");
 
-            string sid = Find<TextBox>("currentSIDTextBox").Text;
             // A temp file is the user's, rw for the user and r for the rest: rows, SDDL, caption.
             Assert.Equal(5, byName.Count);
             Assert.Equal("Allow|" + User + "|Write, Read", byName[0]);
             Assert.Equal("Allow|Everyone|Read", byName[2]);
-            Assert.Equal("Allow|" + sid + "|Write, Read", bySid[0]);
+            Assert.Equal("Allow|" + Sid + "|Write, Read", bySid[0]);
             Assert.Equal("Allow|S-1-1-0|Read", bySid[2]);
             Assert.Equal(new[] { byName[3], file }, explicitOnly);
-            Assert.StartsWith("O:" + sid + "G:", byName[3]);
+            Assert.StartsWith("O:" + Sid + "G:", byName[3]);
             Assert.Equal(File.GetAccessControl(file).GetSecurityDescriptorSddlForm(AccessControlSections.All), byName[3]);
         }
 
@@ -70,7 +64,7 @@ namespace Access_Control.Tests
             List<string> rules = RulesOf("showFileRightsButton");
             Assert.Equal("Deny|" + User + "|Read", rules[0]);
             // Only the DACL was written: the owner stays.
-            Assert.StartsWith("O:" + Find<TextBox>("currentSIDTextBox").Text + "G:", rules[rules.Count - 2]);
+            Assert.StartsWith("O:" + Sid + "G:", rules[rules.Count - 2]);
         }
 
         [Fact]

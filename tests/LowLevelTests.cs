@@ -15,11 +15,6 @@ namespace Access_Control.Tests
     /// </summary>
     public class LowLevelTests : MainFormDriver
     {
-        private string Sid
-        {
-            get { return Find<TextBox>("currentSIDTextBox").Text; }
-        }
-
         private string DomainSid
         {
             get { return Find<TextBox>("currentDomainSIDTextBox").Text; }

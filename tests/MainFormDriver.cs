@@ -33,6 +33,22 @@ namespace Access_Control.Tests
             if (Directory.Exists(store)) Directory.Delete(store, true);
         }
 
+        /// <summary>
+        /// The current user as account names show it, "MACHINE\name".
+        /// </summary>
+        protected string User
+        {
+            get { return Environment.MachineName + "\\" + Environment.UserName; }
+        }
+
+        /// <summary>
+        /// The current user's SID as the Who Am I? group shows it.
+        /// </summary>
+        protected string Sid
+        {
+            get { return Find<TextBox>("currentSIDTextBox").Text; }
+        }
+
         protected T Find<T>(string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];

@@ -35,13 +35,12 @@ namespace Access_Control.Tests
             Find<CheckBox>("showInheritedRegistryRightsCheckBox").Checked = false;
             List<string> explicitOnly = RulesOf("showRegistryRightsButton");
 
-            string user = Environment.MachineName + "\\" + Environment.UserName;
-            Assert.Equal(new[] { "Allow|" + user + "|FullControl", "Allow|NT AUTHORITY\\SYSTEM|FullControl", "Allow|BUILTIN\\Administrators|FullControl" },
+            Assert.Equal(new[] { "Allow|" + User + "|FullControl", "Allow|NT AUTHORITY\\SYSTEM|FullControl", "Allow|BUILTIN\\Administrators|FullControl" },
                 byName.GetRange(0, byName.Count - 2));
             Assert.Equal("Allow|S-1-5-18|FullControl", bySid[1]);
             Assert.Equal(2, explicitOnly.Count);
             // Only the DACL is read from a key.
-            Assert.Equal("D:(A;ID;KA;;;" + Find<TextBox>("currentSIDTextBox").Text + ")(A;ID;KA;;;SY)(A;ID;KA;;;BA)", byName[3]);
+            Assert.Equal("D:(A;ID;KA;;;" + Sid + ")(A;ID;KA;;;SY)(A;ID;KA;;;BA)", byName[3]);
             Assert.Equal("HKEY_CURRENT_USER\\" + keyName, byName[4], ignoreCase: true);
         }
 
@@ -69,7 +68,7 @@ namespace Access_Control.Tests
             Assert.Equal(new[] { "New access control entries have been set." }, MessagesOf("denyRegistryCreateSubkeyFromSelfButton"));
 
             List<string> rules = RulesOf("showRegistryRightsButton");
-            Assert.Equal("Deny|" + Environment.MachineName + "\\" + Environment.UserName + "|CreateSubKey", rules[0]);
+            Assert.Equal("Deny|" + User + "|CreateSubKey", rules[0]);
         }
     }
 }
